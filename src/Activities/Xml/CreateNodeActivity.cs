@@ -1,0 +1,38 @@
+using BelveNex.Plugins.Xml.Actions;
+using BelveNex.Plugins.Xml.Binders.Xml;
+using System.Text;
+using BelveNex.Resources.Plugins.Xml;
+
+namespace BelveNex.Plugins.Xml.Activities.Xml
+{
+    [ActivityMetadata(
+            ResourceClass = typeof(BelveNex.Resources.Plugins.Xml.R),
+            LabelResource = "ActivityLabelXmlCreateNode",
+            TitleResource = "ActivityTitleXmlCreateNode",
+            CategoryResource = "CategoryNode",
+            KeywordsResource = "KeywordsXmlCreateNode",
+            HelpId = 1006801)]
+    [LegacyActivity(ActionTag = "AMXMLCREATENODE")]
+    [Activity(Id = "create_node", BelongsTo = typeof(XmlAction), BinderType = typeof(CreateNodeBinder))]
+    public class CreateNodeActivity : ActivityInfo
+    {
+        /// <summary>
+        /// Steps that set a value use a format that includes the value; steps with no value leave
+        /// it out. The session suffix is added in both cases.
+        /// </summary>
+        public override void DescribeStep(DescribeStepArgs args)
+        {
+            CreateNodeBinder binder = args.Binder as CreateNodeBinder;
+            StringBuilder builder = args.Builder;
+            string xpath = binder.XPath;
+            string newNode = binder.NewNode;
+            string newValue = binder.NewValue;
+
+            if (!string.IsNullOrEmpty(newValue))
+                builder.Append(string.Format(R.ActivitySDXmlCreateNodeWithValue, newNode, newValue, xpath));
+            else
+                builder.Append(string.Format(R.ActivitySDXmlCreateNode, newNode, xpath));
+            builder.Append(string.Format(R.ActivitySDXmlSession, binder.SessionName));
+        }
+    }
+}

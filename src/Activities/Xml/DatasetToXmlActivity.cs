@@ -1,0 +1,34 @@
+using System.Xml;
+using BelveNex.Plugins.Xml.Constructs;
+using BelveNex.Plugins.Xml.Actions;
+using BelveNex.Plugins.Attributes;
+using BelveNex.Resources.Plugins.Xml;
+using BelveNex.Plugins.Aml;
+using BelveNex.Plugins.Xml.Binders.Xml;
+
+namespace BelveNex.Plugins.Xml.Activities.Xml
+{
+    [ActivityMetadata(
+        ResourceClass = typeof(R),
+        LabelResource = "ActivityLabelXmlDatasetToXml",
+        TitleResource = "ActivityTitleXmlDatasetToXml",
+        CategoryResource = "CategoryGeneral",
+        KeywordsResource = "KeywordsXmlDatasetToXml",
+        HelpId = 1006803)]
+    [LegacyActivity(ActionTag = "AMDATASETTOXML")]
+    [Activity(Id = "dataset_to_xml", BelongsTo = typeof(XmlAction), BinderType = typeof(DatasetToXmlBinder))]
+    public class DatasetToXmlActivity : ActivityInfo
+    {
+        public override void DescribeStep(DescribeStepArgs args)
+        {
+            // Relies on the binder declared by BinderType. A mismatched binder leaves this null.
+            DatasetToXmlBinder binder = args.Binder as DatasetToXmlBinder;
+
+            var sb = args.Builder;
+
+            // The dataset is format argument 0 and the result variable is argument 1 of
+            // ActivitySDXmlDatasetToXml.
+            sb.Append(string.Format(R.ActivitySDXmlDatasetToXml, binder.Dataset, binder.ResultVariable));
+        }
+    }
+}

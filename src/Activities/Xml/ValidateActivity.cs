@@ -1,0 +1,34 @@
+using BelveNex.Plugins.Xml.Actions;
+using System.Text;
+using BelveNex.Resources.Plugins.Xml;
+
+namespace BelveNex.Plugins.Xml.Activities.Xml
+{
+    [ActivityMetadata(
+            ResourceClass = typeof(BelveNex.Resources.Plugins.Xml.R),
+            LabelResource = "ActivityLabelXmlValidate",
+            TitleResource = "ActivityTitleXmlValidate",
+            CategoryResource = "CategoryGeneral",
+            KeywordsResource = "KeywordsXmlValidate",
+            HelpId = 1006815)]
+    [LegacyActivity(ActionTag = "amxmlvalidation")]
+    [Activity(Id = "validate", BelongsTo = typeof(XmlAction), BinderType = typeof(Binders.Xml.ValidateBinder))]
+    public class ValidateActivity : ActivityInfo
+    {
+        /// <summary>
+        /// A missing VALIDATIONTYPE describes the step as the WellForm check.
+        /// </summary>
+        public override string GetStepDescription(AmlParam p)
+        {
+            StringBuilder builder = new StringBuilder();
+
+            ValidationMode validMode = p.GetEnum("VALIDATIONTYPE", ValidationMode.WellForm, false);
+
+            // The enum member name is written straight into the text, so renaming a member changes
+            // the description users see.
+            builder.Append(string.Format(R.ActivitySDXmlValidate, validMode));
+            builder.Append(Utilities.GetCustomDescription(p, GetSessionName(p)));
+            return builder.ToString();
+        }
+    }
+}
