@@ -219,6 +219,7 @@ namespace BelveNex.Plugins.Xml.Binders.Xml
             base.Save(p, context);
             //overrite the existing setting
             p.RemoveObjects();
+            p.Set(PProvider, Provider);
             if (Provider == Provider.Custom)
             {
                 // ExistingFile is left unwritten because Load treats a missing key as

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 using BelveNex.Plugins.Xml.Data;
 using BelveNex.Plugins.Xml.Actions;
-using BelveNex.Plugins.Xml.Templates;
 using Attribute = BelveNex.Plugins.Xml.Data.Attribute;
 
 namespace BelveNex.Plugins.Xml.Binders.Xml
