@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using BelveNex.Plugins.Attributes;
+using BelveNex.Plugins.Types;
 
 namespace BelveNex.Plugins
 {
@@ -90,6 +91,14 @@ namespace BelveNex.Plugins
             return string.Empty;
         }
 
+        /// <summary>
+        /// Runs the step; an activity that does not override it can't be run.
+        /// </summary>
+        public virtual void Execute(ExecuteArgs args)
+        {
+            throw new ActionNotSupportedException();
+        }
+
         protected string GetSessionName(AmlParam p)
         {
             return p.GetString(ActionInfo.SessionKey);
@@ -101,6 +110,13 @@ namespace BelveNex.Plugins
         public GenericBinder Binder { get; set; }
         public StringBuilder Builder { get; set; }
         public AmlParam Parameters { get; set; }
+    }
+
+    public class ExecuteArgs
+    {
+        public GenericBinder Binder { get; set; }
+        public AmlParam Parameters { get; set; }
+        public IContext Context { get; set; }
     }
 
     /// <summary>
@@ -150,5 +166,26 @@ namespace BelveNex.Plugins
         string Encrypt(string text);
 
         string Decrypt(string text);
+
+        /// <summary>
+        /// Keeps an open session under its name; a name already taken throws SessionInUseException.
+        /// </summary>
+        void AddSession(string name, object session);
+
+        /// <summary>
+        /// A name that is not open throws SessionNotFoundException.
+        /// </summary>
+        object GetSession(string name);
+
+        void RemoveSession(string name);
+
+        void SetVariable(string name, string value);
+
+        void SetDataset(string name, DataSet dataset);
+
+        /// <summary>
+        /// Null when the task has no dataset of that name.
+        /// </summary>
+        DataSet GetDataset(string name);
     }
 }

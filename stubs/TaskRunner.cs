@@ -11,6 +11,7 @@ using System.Xml.Linq;
 using BelveNex.Plugins;
 using BelveNex.Plugins.Aml;
 using BelveNex.Plugins.Attributes;
+using BelveNex.Plugins.Types;
 
 namespace BelveNex.Host
 {
@@ -81,8 +82,9 @@ namespace BelveNex.Host
         }
 
         /// <summary>
-        /// Runs the task's steps in order; relative paths are taken from the task file's folder.
-        /// Returns 1 at the first step that fails.
+        /// Runs the task's steps in order, then prints the variables and datasets they left;
+        /// relative paths are taken from the task file's folder. Returns 1 at the first step that
+        /// fails.
         /// </summary>
         public int Run(string taskFile)
         {
@@ -107,6 +109,16 @@ namespace BelveNex.Host
             {
                 Environment.CurrentDirectory = previousFolder;
             }
+            output.WriteLine("Variables:");
+            foreach (var variable in Context.Variables)
+                output.WriteLine("  {0} = {1}", variable.Key, variable.Value);
+            output.WriteLine("Datasets:");
+            foreach (var dataset in Context.Datasets)
+            {
+                output.WriteLine("  {0}: {1}", dataset.Key, string.Join(" | ", dataset.Value.Columns));
+                foreach (string[] row in dataset.Value.Rows)
+                    output.WriteLine("    {0}", string.Join(" | ", row));
+            }
             return 0;
         }
 
@@ -122,6 +134,7 @@ namespace BelveNex.Host
             StringBuilder description = new StringBuilder();
             activity.DescribeStep(new DescribeStepArgs { Binder = binder, Builder = description, Parameters = p });
             output.WriteLine("{0}. {1}", number, description);
+            activity.Execute(new ExecuteArgs { Binder = binder, Parameters = p, Context = Context });
         }
 
         /// <summary>
@@ -165,6 +178,47 @@ namespace BelveNex.Host
         }
 
         public ContextInfo Info { get; private set; }
+
+        public Dictionary<string, object> Sessions { get; } = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+        public Dictionary<string, string> Variables { get; } = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        public Dictionary<string, DataSet> Datasets { get; } = new Dictionary<string, DataSet>(StringComparer.OrdinalIgnoreCase);
+
+        public void AddSession(string name, object session)
+        {
+            if (Sessions.ContainsKey(name))
+                throw new SessionInUseException();
+            Sessions.Add(name, session);
+        }
+
+        public object GetSession(string name)
+        {
+            object session;
+            if (!Sessions.TryGetValue(name, out session))
+                throw new SessionNotFoundException();
+            return session;
+        }
+
+        public void RemoveSession(string name)
+        {
+            if (!Sessions.Remove(name))
+                throw new SessionNotFoundException();
+        }
+
+        public void SetVariable(string name, string value)
+        {
+            Variables[name] = value;
+        }
+
+        public void SetDataset(string name, DataSet dataset)
+        {
+            Datasets[name] = dataset;
+        }
+
+        public DataSet GetDataset(string name)
+        {
+            DataSet dataset;
+            return Datasets.TryGetValue(name, out dataset) ? dataset : null;
+        }
 
         /// <summary>
         /// AES with a key derived from the action's passphrase; the random IV leads the text.

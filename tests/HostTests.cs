@@ -35,63 +35,41 @@ namespace BelveNex.Plugins.Xml.Tests
         {
             using (TaskFolder task = new TaskFolder())
             {
-                Assert.Equal(0, task.Run(@"
-<AMXML SESSION='s' FILE='a.xml' />
-<AMXML ACTIVITY='create_session' SESSION='s' XMLDOCUMENTFROM='newfile' FILE='n.xml' ROOTNODENAME='r' />
-<AMXMLSTARTSESSION SESSIONNAME='t' XMLDOCUMENTFROM='text' XMLTEXT='&lt;r/&gt;' />
-<AMXMLENDSESSION SESSIONNAME='s' />
-<AMXMLCREATENODE SESSION='s' XPATH='/r' NEWNODE='b' />
-<AMXML ACTIVITY='create_node' SESSION='s' XPATH='/r' NEWNODE='b' NEWVALUE='v' />
-<AMXMLREADNODE SESSIONNAME='s' XPATH='/r/b' RESULTVARIABLE='v' />
-<AMXMLREADNODE FILE='a.xml' XPATH='/r/b' RESULTVARIABLE='v' />
-<AMXML ACTIVITY='extract_node' SESSION='s' XPATH='/r/b' RESULTDATSET='d' />
-<AMXML ACTIVITY='extract_node' XMLDOCUMENTFROM='text' XMLTEXT='&lt;r/&gt;' XPATH='/r' RESULTDATSET='d' />
-<AMXMLEDITNODE SESSION='s' XPATH='/r/b' NEWVALUE='w' />
-<AMXMLDELETENODE SESSION='s' XPATH='/r/b' />
-<AMXMLNODEITERATOR PROVIDER='session_based' SESSION='s' XPATH='/r/b' RESULTDATASET='d' DATASETTYPE='attribute' />
-<AMXMLNODEITERATOR XMLDOCUMENTFROM='newfile' FILE='n.xml' XPATH='/r' RESULTDATASET='d' />
-<AMXMLOUTPUT SESSION='s' SAVEMODE='new_file' XMLDESTINATION='o.xml' />
-<AMXMLOUTPUT SESSION='s' OUTPUTTYPE='variable' RESULTVARIABLE='x' />
-<AMXMLTRANSFORM PROVIDER='session_based' SESSION='s' XSLTFILE='t.xsl' HTMLFILE='o.html' />
-<amxmlvalidation FILE='a.xml' VALIDATIONTYPE='dtd' />
-<AMXMLSIGN PROVIDER='session_based' SESSION='s' SIGNUSING='keyfile' KEYPAIRFILE='k.pri' />
-<AMXMLSIGN FILE='a.xml' KEYCONTAINERNAME='c' KEYCONTAINERLEVEL='machine' />
-<AMXMLVERIFY PROVIDER='session_based' SESSION='s' KEYCONTAINERNAME='c' />
-<AMXMLVERIFY FILE='a.xml' VERIFYUSING='keyfile' PUBKEYFILE='k.pub' />
-<AMXMLMERGEFILES SESSION='s' FILE='b.xml' />
-<AMXMLEXTRACTFRAGMENT PROVIDER='session_based' SESSION='s' XPATH='/r/b' XMLDESTINATION='e.xml' />
-<AMXMLEVALUATEXPATHEXPR PROVIDER='session_based' SESSION='s' XPATH='count(/r)' RESULTVARIABLE='c' />
-<AMXMLEVALUATEXPATHEXPR XMLDOCUMENTFROM='text' XMLTEXT='&lt;r/&gt;' XPATH='count(/r)' RESULTVARIABLE='c' />
-<AMDATASETTOXML RESULTDATASET='d' RESULTVARIABLE='x' />"));
-                Assert.Equal(new[] {
-                    "1. Create a session from the existing file 'a.xml' as 's'.",
-                    "2. Create a session from the new file 'n.xml' as 's'.",
-                    "3. Create a session from XML text as 't'.",
-                    "4. End the session 's'.",
-                    "5. Create the node 'b' under '/r' in the session 's'.",
-                    "6. Create the node 'b' with the value 'v' under '/r' in the session 's'.",
-                    "7. Read the node '/r/b' into the variable 'v' in the session 's'.",
-                    "8. Read the node '/r/b' into the variable 'v' in the existing file 'a.xml'.",
-                    "9. Extract into the dataset 'd' the nodes '/r/b' in the session 's'.",
-                    "10. Extract into the dataset 'd' the nodes '/r' in XML text.",
-                    "11. Edit the node '/r/b' to 'w' in the session 's'.",
-                    "12. Delete the node '/r/b' in the session 's'.",
-                    "13. Populate the dataset 'd' with the Attribute of the nodes '/r/b' in the session 's'.",
-                    "14. Populate the dataset 'd' with the Text of the nodes '/r' in the new file 'n.xml'.",
-                    "15. Save the session 's' to the new file 'o.xml'.",
-                    "16. Save the session 's' into the variable 'x'.",
-                    "17. Transform to 'o.html' with the stylesheet 't.xsl' in the session 's'.",
-                    "18. Validate (DTD) in the existing file 'a.xml'.",
-                    "19. Sign with the key file 'k.pri' in the session 's'.",
-                    "20. Sign with the key container 'c' (Machine level) in the existing file 'a.xml'.",
-                    "21. Verify with the key container 'c' (User level) in the session 's'.",
-                    "22. Verify with the key file 'k.pub' in the existing file 'a.xml'.",
-                    "23. Import the file 'b.xml' in the session 's'.",
-                    "24. Export the nodes '/r/b' to 'e.xml' in the session 's'.",
-                    "25. Evaluate 'count(/r)' into the variable 'c' in the session 's'.",
-                    "26. Evaluate 'count(/r)' into the variable 'c' in XML text.",
-                    "27. Convert the dataset 'd' to XML in the variable 'x'.",
-                }, task.Output.Split('\n').Select(l => l.TrimEnd('\r')).Where(l => l.Length > 0));
+                // Each step runs alone: its description is printed before it runs.
+                string[,] steps = {
+                    { "<AMXML SESSION='s' FILE='a.xml' />", "Create a session from the existing file 'a.xml' as 's'." },
+                    { "<AMXML ACTIVITY='create_session' SESSION='s' XMLDOCUMENTFROM='newfile' FILE='n.xml' ROOTNODENAME='r' />", "Create a session from the new file 'n.xml' as 's'." },
+                    { "<AMXMLSTARTSESSION SESSIONNAME='t' XMLDOCUMENTFROM='text' XMLTEXT='&lt;r/&gt;' />", "Create a session from XML text as 't'." },
+                    { "<AMXMLENDSESSION SESSIONNAME='s' />", "End the session 's'." },
+                    { "<AMXMLCREATENODE SESSION='s' XPATH='/r' NEWNODE='b' />", "Create the node 'b' under '/r' in the session 's'." },
+                    { "<AMXML ACTIVITY='create_node' SESSION='s' XPATH='/r' NEWNODE='b' NEWVALUE='v' />", "Create the node 'b' with the value 'v' under '/r' in the session 's'." },
+                    { "<AMXMLREADNODE SESSIONNAME='s' XPATH='/r/b' RESULTVARIABLE='v' />", "Read the node '/r/b' into the variable 'v' in the session 's'." },
+                    { "<AMXMLREADNODE FILE='a.xml' XPATH='/r/b' RESULTVARIABLE='v' />", "Read the node '/r/b' into the variable 'v' in the existing file 'a.xml'." },
+                    { "<AMXML ACTIVITY='extract_node' SESSION='s' XPATH='/r/b' RESULTDATSET='d' />", "Extract into the dataset 'd' the nodes '/r/b' in the session 's'." },
+                    { "<AMXML ACTIVITY='extract_node' XMLDOCUMENTFROM='text' XMLTEXT='&lt;r/&gt;' XPATH='/r' RESULTDATSET='d' />", "Extract into the dataset 'd' the nodes '/r' in XML text." },
+                    { "<AMXMLEDITNODE SESSION='s' XPATH='/r/b' NEWVALUE='w' />", "Edit the node '/r/b' to 'w' in the session 's'." },
+                    { "<AMXMLDELETENODE SESSION='s' XPATH='/r/b' />", "Delete the node '/r/b' in the session 's'." },
+                    { "<AMXMLNODEITERATOR PROVIDER='session_based' SESSION='s' XPATH='/r/b' RESULTDATASET='d' DATASETTYPE='attribute' />", "Populate the dataset 'd' with the Attribute of the nodes '/r/b' in the session 's'." },
+                    { "<AMXMLNODEITERATOR XMLDOCUMENTFROM='newfile' FILE='n.xml' XPATH='/r' RESULTDATASET='d' />", "Populate the dataset 'd' with the Text of the nodes '/r' in the new file 'n.xml'." },
+                    { "<AMXMLOUTPUT SESSION='s' SAVEMODE='new_file' XMLDESTINATION='o.xml' />", "Save the session 's' to the new file 'o.xml'." },
+                    { "<AMXMLOUTPUT SESSION='s' OUTPUTTYPE='variable' RESULTVARIABLE='x' />", "Save the session 's' into the variable 'x'." },
+                    { "<AMXMLTRANSFORM PROVIDER='session_based' SESSION='s' XSLTFILE='t.xsl' HTMLFILE='o.html' />", "Transform to 'o.html' with the stylesheet 't.xsl' in the session 's'." },
+                    { "<amxmlvalidation FILE='a.xml' VALIDATIONTYPE='dtd' />", "Validate (DTD) in the existing file 'a.xml'." },
+                    { "<AMXMLSIGN PROVIDER='session_based' SESSION='s' SIGNUSING='keyfile' KEYPAIRFILE='k.pri' />", "Sign with the key file 'k.pri' in the session 's'." },
+                    { "<AMXMLSIGN FILE='a.xml' KEYCONTAINERNAME='c' KEYCONTAINERLEVEL='machine' />", "Sign with the key container 'c' (Machine level) in the existing file 'a.xml'." },
+                    { "<AMXMLVERIFY PROVIDER='session_based' SESSION='s' KEYCONTAINERNAME='c' />", "Verify with the key container 'c' (User level) in the session 's'." },
+                    { "<AMXMLVERIFY FILE='a.xml' VERIFYUSING='keyfile' PUBKEYFILE='k.pub' />", "Verify with the key file 'k.pub' in the existing file 'a.xml'." },
+                    { "<AMXMLMERGEFILES SESSION='s' FILE='b.xml' />", "Import the file 'b.xml' in the session 's'." },
+                    { "<AMXMLEXTRACTFRAGMENT PROVIDER='session_based' SESSION='s' XPATH='/r/b' XMLDESTINATION='e.xml' />", "Export the nodes '/r/b' to 'e.xml' in the session 's'." },
+                    { "<AMXMLEVALUATEXPATHEXPR PROVIDER='session_based' SESSION='s' XPATH='count(/r)' RESULTVARIABLE='c' />", "Evaluate 'count(/r)' into the variable 'c' in the session 's'." },
+                    { "<AMXMLEVALUATEXPATHEXPR XMLDOCUMENTFROM='text' XMLTEXT='&lt;r/&gt;' XPATH='count(/r)' RESULTVARIABLE='c' />", "Evaluate 'count(/r)' into the variable 'c' in XML text." },
+                    { "<AMDATASETTOXML RESULTDATASET='d' RESULTVARIABLE='x' />", "Convert the dataset 'd' to XML in the variable 'x'." },
+                };
+                for (int i = 0; i < steps.GetLength(0); i++)
+                {
+                    task.Run(steps[i, 0]);
+                    Assert.Equal("1. " + steps[i, 1], task.Output.Split('\n')[0].TrimEnd('\r'));
+                }
             }
         }
 

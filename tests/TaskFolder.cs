@@ -14,13 +14,10 @@ namespace BelveNex.Plugins.Xml.Tests
     /// </summary>
     public sealed class TaskFolder : IDisposable
     {
-        private readonly StringWriter writer = new StringWriter();
-
         public TaskFolder()
         {
             Folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Folder);
-            Runner = new TaskRunner(new[] { typeof(XmlPlugin).Assembly }, writer);
         }
 
         public string Folder { get; private set; }
@@ -39,10 +36,12 @@ namespace BelveNex.Plugins.Xml.Tests
         }
 
         /// <summary>
-        /// Runs the steps as one task and returns the runner's exit code.
+        /// Runs the steps as one task in a new runner and returns its exit code.
         /// </summary>
         public int Run(string steps)
         {
+            StringWriter writer = new StringWriter();
+            Runner = new TaskRunner(new[] { typeof(XmlPlugin).Assembly }, writer);
             int code = Runner.Run(Write("task.aml", "<AMTASK>" + steps + "</AMTASK>"));
             Output = writer.ToString();
             return code;

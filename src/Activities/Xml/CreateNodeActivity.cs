@@ -1,3 +1,5 @@
+using BelveNex.Plugins.Xml.Constructs;
+using BelveNex.Plugins.Xml.Client;
 using BelveNex.Plugins.Xml.Actions;
 using BelveNex.Plugins.Xml.Binders.Xml;
 using System.Text;
@@ -33,6 +35,28 @@ namespace BelveNex.Plugins.Xml.Activities.Xml
             else
                 builder.Append(string.Format(R.ActivitySDXmlCreateNode, newNode, xpath));
             builder.Append(string.Format(R.ActivitySDXmlSession, binder.SessionName));
+        }
+
+        public override void Execute(ExecuteArgs args)
+        {
+            CreateNodeBinder binder = (CreateNodeBinder)args.Binder;
+            XmlClient.CheckXPath(binder.RXPath);
+            CreateNodeConstruct construct = new CreateNodeConstruct
+            {
+                XPath = binder.XPath,
+                NodeName = binder.RNewNode,
+                NodeValue = binder.NewValue,
+                Attributes = StepHelper.ToCollection(binder.AttributeCollection),
+                NameSpace = StepHelper.ToCollection(binder.NamespaceCollection),
+                DefaultNameSpace = binder.DefaultNS,
+                DefautlNameSpacePrefix = binder.DefaultNSPrefix,
+                InsertMode = binder.InsertAt,
+                SpecifiedNodeName = binder.SpecifiedNode,
+                ExistMode = binder.NodeExist,
+                NotExistMode = binder.SpecifiedNodeNotExist
+            };
+            XmlClient client = StepHelper.Session(args.Context, binder.SessionName);
+            StepHelper.Run(() => client.CreateNode(construct));
         }
     }
 }

@@ -1,3 +1,4 @@
+using BelveNex.Plugins.Xml.Client;
 using BelveNex.Plugins.Xml.Actions;
 using BelveNex.Plugins.Xml.Binders.Xml;
 using System.Text;
@@ -74,6 +75,19 @@ namespace BelveNex.Plugins.Xml.Activities.Xml
             {
                 builder.Append(string.Format(R.ActivitySDXmlCreateSessionText, sessionName));
             }
+        }
+
+        /// <summary>
+        /// Opens the document and keeps it as the step's session.
+        /// </summary>
+        public override void Execute(ExecuteArgs args)
+        {
+            CreateSessionBinder binder = (CreateSessionBinder)args.Binder;
+            string file = binder.XmlDocFrom == XmlSource.Text ? null : binder.RFile;
+            string text = binder.XmlDocFrom == XmlSource.Text ? binder.RXmlText : null;
+            XmlClient client = StepHelper.Open(StepHelper.Construct(binder.XmlDocFrom, file, text, binder.bOverwrite, binder.RootNodeName,
+                binder.RootNodeValue, binder.DefaultNS, binder.DefaultNSPrefix, binder.AttributeCollection, binder.NamespaceCollection));
+            args.Context.AddSession(binder.SessionName, client);
         }
     }
 }

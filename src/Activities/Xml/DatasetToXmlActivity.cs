@@ -1,3 +1,5 @@
+using BelveNex.Plugins.Types;
+using BelveNex.Plugins.Xml.Client;
 using System.Xml;
 using BelveNex.Plugins.Xml.Constructs;
 using BelveNex.Plugins.Xml.Actions;
@@ -29,6 +31,28 @@ namespace BelveNex.Plugins.Xml.Activities.Xml
             // The dataset is format argument 0 and the result variable is argument 1 of
             // ActivitySDXmlDatasetToXml.
             sb.Append(string.Format(R.ActivitySDXmlDatasetToXml, binder.Dataset, binder.ResultVariable));
+        }
+
+        /// <summary>
+        /// The root element is named after the dataset, with a Row element a row and a child
+        /// element a column.
+        /// </summary>
+        public override void Execute(ExecuteArgs args)
+        {
+            DatasetToXmlBinder binder = (DatasetToXmlBinder)args.Binder;
+            string variable = binder.RResultVariable;
+            DataSet dataset = args.Context.GetDataset(binder.RDataset);
+            if (dataset == null)
+                throw StepHelper.Error(XmlErrors.DatasetNotExist, R.ErrorXmlDatasetNotExist, binder.Dataset);
+            XmlDocument document = new XmlDocument();
+            XmlElement root = (XmlElement)document.AppendChild(document.CreateElement(XmlConvert.EncodeLocalName(binder.Dataset)));
+            foreach (string[] row in dataset.Rows)
+            {
+                XmlElement rowElement = (XmlElement)root.AppendChild(document.CreateElement("Row"));
+                for (int i = 0; i < dataset.Columns.Length; i++)
+                    rowElement.AppendChild(document.CreateElement(XmlConvert.EncodeLocalName(dataset.Columns[i]))).InnerText = row[i];
+            }
+            args.Context.SetVariable(variable, document.OuterXml);
         }
     }
 }

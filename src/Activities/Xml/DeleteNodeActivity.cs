@@ -1,3 +1,4 @@
+using BelveNex.Plugins.Xml.Client;
 using BelveNex.Plugins.Xml.Actions;
 using BelveNex.Plugins.Xml.Binders.Xml;
 using System.Text;
@@ -28,6 +29,14 @@ namespace BelveNex.Plugins.Xml.Activities.Xml
 
             builder.Append(string.Format(R.ActivitySDXmlDeleteNode, xpath));
             builder.Append(string.Format(R.ActivitySDXmlSession, binder.SessionName));
+        }
+
+        public override void Execute(ExecuteArgs args)
+        {
+            DeleteNodeBinder binder = (DeleteNodeBinder)args.Binder;
+            XmlClient.CheckXPath(binder.RXPath);
+            XmlClient client = StepHelper.Session(args.Context, binder.SessionName);
+            StepHelper.Run(() => client.DeleteNode(binder.XPath, binder.AttrName));
         }
     }
 }

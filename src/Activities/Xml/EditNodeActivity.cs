@@ -1,3 +1,4 @@
+using BelveNex.Plugins.Xml.Client;
 using BelveNex.Plugins.Xml.Actions;
 using BelveNex.Plugins.Xml.Binders.Xml;
 using System.Text;
@@ -29,6 +30,15 @@ namespace BelveNex.Plugins.Xml.Activities.Xml
             // Format arguments: {0} is the XPath and {1} the new value.
             builder.Append(string.Format(R.ActivitySDXmlEditNode, xpath, newValue));
             builder.Append(string.Format(R.ActivitySDXmlSession, binder.SessionName));
+        }
+
+        public override void Execute(ExecuteArgs args)
+        {
+            EditNodeBinder binder = (EditNodeBinder)args.Binder;
+            XmlClient.CheckXPath(binder.RXPath);
+            string newValue = binder.RNewValue;
+            XmlClient client = StepHelper.Session(args.Context, binder.SessionName);
+            StepHelper.Run(() => client.EditNode(binder.XPath, binder.AttrName, newValue, binder.bApplyToTextNode, binder.editMode));
         }
     }
 }

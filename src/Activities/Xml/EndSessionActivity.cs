@@ -1,3 +1,4 @@
+using BelveNex.Plugins.Xml.Client;
 using BelveNex.Plugins.Xml.Actions;
 using BelveNex.Plugins.Xml.Binders.Xml;
 using System.Text;
@@ -26,6 +27,14 @@ namespace BelveNex.Plugins.Xml.Activities.Xml
             StringBuilder builder = args.Builder;
             // A binder of the wrong type leaves binder null, and this line throws.
             builder.Append(string.Format(R.ActivitySDXmlEndSession, binder.SessionName));
+        }
+
+        public override void Execute(ExecuteArgs args)
+        {
+            EndSessionBinder binder = (EndSessionBinder)args.Binder;
+            XmlClient client = StepHelper.Session(args.Context, binder.SessionName);
+            StepHelper.Run(client.EndSession);
+            args.Context.RemoveSession(binder.SessionName);
         }
     }
 }

@@ -1,3 +1,4 @@
+using BelveNex.Plugins.Xml.Client;
 using System.Text;
 using System.Xml;
 using System.Xml.Xsl;
@@ -35,6 +36,14 @@ namespace BelveNex.Plugins.Xml.Activities.Xml
             sb.Append(Utilities.GetCustomDescription(p, GetSessionName(p)));
 
             return sb.ToString();
+        }
+
+        public override void Execute(ExecuteArgs args)
+        {
+            EvaluateXPathBinder binder = (EvaluateXPathBinder)args.Binder;
+            XmlClient.CheckXPath(binder.RXPath);
+            string variable = binder.RResultVariable;
+            StepHelper.WithDocument(binder, args.Context, client => args.Context.SetVariable(variable, client.EvaluateXPath(binder.XPath)));
         }
     }
 }

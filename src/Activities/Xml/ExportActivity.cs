@@ -1,3 +1,4 @@
+using BelveNex.Plugins.Xml.Client;
 using System.Text;
 using System.Xml;
 using System.Xml.Xsl;
@@ -42,5 +43,13 @@ namespace BelveNex.Plugins.Xml.Activities.Xml
             return sb.ToString();
         }
 
+        public override void Execute(ExecuteArgs args)
+        {
+            ExportBinder binder = (ExportBinder)args.Binder;
+            XmlClient.CheckXPath(binder.RXPath);
+            string rootNode = binder.RExportRootNodeName;
+            StepHelper.CheckOverwrite(binder.RXmlDestination, binder.bExportOverwrite);
+            StepHelper.WithDocument(binder, args.Context, client => client.ExportNode(binder.XPath, binder.XmlDestination, rootNode));
+        }
     }
 }

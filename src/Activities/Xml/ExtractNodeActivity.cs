@@ -1,3 +1,4 @@
+using BelveNex.Plugins.Xml.Client;
 using BelveNex.Plugins.Xml.Actions;
 using BelveNex.Plugins.Xml.Binders.Xml;
 
@@ -24,6 +25,14 @@ namespace BelveNex.Plugins.Xml.Activities.Xml
             // Format arguments: {0} is the result dataset and {1} the XPath.
             args.Builder.Append(string.Format(BelveNex.Resources.Plugins.Xml.R.ActivitySDXmlExtractNode, binder.ResultDataset, binder.XPath));
             args.Builder.Append(Utilities.GetCustomDescription(binder));
+        }
+
+        public override void Execute(ExecuteArgs args)
+        {
+            ExtractNodeBinder binder = (ExtractNodeBinder)args.Binder;
+            XmlClient.CheckXPath(binder.RXPath);
+            string dataset = binder.RResultDatset;
+            StepHelper.WithDocument(binder, args.Context, client => args.Context.SetDataset(dataset, client.ExtractNode(binder.XPath)));
         }
     }
 }

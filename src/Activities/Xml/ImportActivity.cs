@@ -1,3 +1,4 @@
+using BelveNex.Plugins.Xml.Client;
 using System.Xml;
 using System.Xml.Xsl;
 using BelveNex.Plugins.Xml.Actions;
@@ -32,6 +33,22 @@ namespace BelveNex.Plugins.Xml.Activities.Xml
             sb.Append(string.Format(R.ActivitySDXmlImport, file));
 
             sb.Append(string.Format(R.ActivitySDXmlSession, binder.SessionName));
+        }
+
+        /// <summary>
+        /// A blank XPath, in the session or in the file, stands for the document element.
+        /// </summary>
+        public override void Execute(ExecuteArgs args)
+        {
+            ImportBinder binder = (ImportBinder)args.Binder;
+            foreach (string xPath in new[] { binder.XPath, binder.XPathFile })
+            {
+                if (!string.IsNullOrEmpty(xPath))
+                    XmlClient.CheckXPath(xPath);
+            }
+            StepHelper.CheckFileExists(binder.ExistingFile);
+            XmlClient client = StepHelper.Session(args.Context, binder.SessionName);
+            StepHelper.Run(() => client.ImportNode(binder.XPath, binder.ExistingFile, binder.XPathFile, StepHelper.ToCollection(binder.NamespaceCollection)));
         }
     }
 }

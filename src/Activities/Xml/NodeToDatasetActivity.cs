@@ -1,3 +1,4 @@
+using BelveNex.Plugins.Xml.Client;
 using BelveNex.Plugins.Xml.Actions;
 using System.Text;
 using BelveNex.Resources.Plugins.Xml;
@@ -30,6 +31,15 @@ namespace BelveNex.Plugins.Xml.Activities.Xml
             builder.Append(string.Format(R.ActivitySDXmlNodeToDataset, resultVar, datasetType, xpath));
             builder.Append(Utilities.GetCustomDescription(p, GetSessionName(p)));
             return builder.ToString();
+        }
+
+        public override void Execute(ExecuteArgs args)
+        {
+            Binders.Xml.NodeToDatasetBinder binder = (Binders.Xml.NodeToDatasetBinder)args.Binder;
+            XmlClient.CheckXPath(binder.RXPath);
+            string dataset = binder.RDataset;
+            StepHelper.WithDocument(binder, args.Context,
+                client => args.Context.SetDataset(dataset, client.GetNodeDataset(binder.XPath, binder.AttrName, binder.datasetType)));
         }
     }
 }

@@ -1,3 +1,4 @@
+using BelveNex.Plugins.Xml.Client;
 using BelveNex.Plugins.Xml.Actions;
 using BelveNex.Plugins.Xml.Binders.Xml;
 using System.Text;
@@ -55,6 +56,14 @@ namespace BelveNex.Plugins.Xml.Activities.Xml
             {
                 builder.Append(string.Format(R.ActivitySDXmlSession, binder.SessionName));
             }
+        }
+
+        public override void Execute(ExecuteArgs args)
+        {
+            ReadNodeBinder binder = (ReadNodeBinder)args.Binder;
+            XmlClient.CheckXPath(binder.RXPath);
+            string variable = binder.RResultVariable;
+            StepHelper.WithDocument(binder, args.Context, client => args.Context.SetVariable(variable, client.ReadNode(binder.XPath, binder.AttrName)));
         }
     }
 }

@@ -1,3 +1,5 @@
+using System.Net;
+using BelveNex.Plugins.Xml.Client;
 using BelveNex.Plugins.Xml.Actions;
 using BelveNex.Plugins.Xml.Binders.Xml;
 using System;
@@ -33,6 +35,25 @@ namespace BelveNex.Plugins.Xml.Activities.Xml
             else
                 builder.Append(string.Format(R.ActivitySDXmlSave, binder.SessionName, saveType.ToString().ToLower(), destination));
 
+        }
+
+        /// <summary>
+        /// A variable gets the document's XML, its entities decoded when DECODEXML is on.
+        /// </summary>
+        public override void Execute(ExecuteArgs args)
+        {
+            SaveBinder binder = (SaveBinder)args.Binder;
+            XmlClient client = StepHelper.Session(args.Context, binder.SessionName);
+            if (binder.SaveMode == SaveMode.Variable)
+            {
+                string variable = binder.RResultVariable;
+                string xml = client.GetInnerXml();
+                args.Context.SetVariable(variable, binder.bDecodeXml ? WebUtility.HtmlDecode(xml) : xml);
+                return;
+            }
+            if (binder.SaveMode == SaveMode.New)
+                StepHelper.CheckOverwrite(binder.XmlDestination, binder.bOverwrite);
+            StepHelper.Run(() => client.Save(binder.XmlDestination, binder.SaveMode));
         }
     }
 }
