@@ -997,7 +997,18 @@ namespace BelveNex.Plugins.Xml.Client
 			if (level == KeyContainerLevel.Machine) cspParams.Flags = CspProviderFlags.UseMachineKeyStore;
 			cspParams.KeyContainerName = keyContainer;
 			cspParams.KeyNumber = 2;
-			using (RSACryptoServiceProvider rsaKey = new RSACryptoServiceProvider(cspParams))
+			// Verifying needs the signer's key: a container that does not exist is not created.
+			cspParams.Flags |= CspProviderFlags.UseExistingKey;
+			RSACryptoServiceProvider existingKey;
+			try
+			{
+				existingKey = new RSACryptoServiceProvider(cspParams);
+			}
+			catch (CryptographicException)
+			{
+				throw new ActivityException(XmlErrors.KeyContainerNotExist, R.ErrorXmlKeyContainerNotExist);
+			}
+			using (RSACryptoServiceProvider rsaKey = existingKey)
 			{
 				isVerify = VerifyXmlByRSA(rsaKey);
 			}

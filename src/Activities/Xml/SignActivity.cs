@@ -1,3 +1,4 @@
+using BelveNex.Plugins.Xml.Binders.Xml;
 using BelveNex.Plugins.Xml.Actions;
 using System.Text;
 using BelveNex.Resources.Plugins.Xml;
@@ -37,6 +38,23 @@ namespace BelveNex.Plugins.Xml.Activities.Xml
             // The session or custom document description is added after whichever form was chosen.
             builder.Append(Utilities.GetCustomDescription(p, GetSessionName(p)));
             return builder.ToString();
+        }
+
+        /// <summary>
+        /// A custom document from a file is written back to that file once signed.
+        /// </summary>
+        public override void Execute(ExecuteArgs args)
+        {
+            SignBinder binder = (SignBinder)args.Binder;
+            StepHelper.WithDocument(binder, args.Context, client =>
+            {
+                if (binder.SignUsing == SignVerifyMode.KeyFile)
+                    client.Sign(binder.KeyPairFile, binder.Password);
+                else
+                    client.Sign(binder.KeyContainerName, binder.KeyContainerLevel);
+                if (binder.Provider == Provider.Custom && binder.CreateSessionFrom != XmlSource.Text)
+                    client.Save(binder.File, SaveMode.Original);
+            });
         }
     }
 }

@@ -1,3 +1,4 @@
+using BelveNex.Plugins.Xml.Binders.Xml;
 using BelveNex.Plugins.Xml.Actions;
 using System.Text;
 using BelveNex.Resources.Plugins.Xml;
@@ -30,6 +31,15 @@ namespace BelveNex.Plugins.Xml.Activities.Xml
             // The session or custom document description is always added after the main text.
             builder.Append(Utilities.GetCustomDescription(p, GetSessionName(p)));
             return builder.ToString();
+        }
+
+        public override void Execute(ExecuteArgs args)
+        {
+            TransformBinder binder = (TransformBinder)args.Binder;
+            string xsltFile = binder.RXsltFile;
+            StepHelper.CheckOverwrite(binder.RHtmlFile, binder.bOverwrite);
+            StepHelper.WithDocument(binder, args.Context, client => client.Transform(xsltFile, binder.HtmlFile, binder.bEnableDocumentFunction,
+                binder.bEnableScript, binder.bParseDtd, StepHelper.ToCollection(binder.XsltCollection)));
         }
     }
 }

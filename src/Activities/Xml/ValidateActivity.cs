@@ -1,3 +1,6 @@
+using BelveNex.Plugins.Xml.Binders.Xml;
+using System.Linq;
+using System.Collections.Generic;
 using BelveNex.Plugins.Xml.Actions;
 using System.Text;
 using BelveNex.Resources.Plugins.Xml;
@@ -29,6 +32,21 @@ namespace BelveNex.Plugins.Xml.Activities.Xml
             builder.Append(string.Format(R.ActivitySDXmlValidate, validMode));
             builder.Append(Utilities.GetCustomDescription(p, GetSessionName(p)));
             return builder.ToString();
+        }
+
+        /// <summary>
+        /// A non-empty result from the validator fails the step with its message.
+        /// </summary>
+        public override void Execute(ExecuteArgs args)
+        {
+            ValidateBinder binder = (ValidateBinder)args.Binder;
+            List<string> schemaFiles = binder.SchemaCollection.Select(s => s.FileName).ToList();
+            StepHelper.WithDocument(binder, args.Context, client =>
+            {
+                string result = client.Validate(binder.ValidationType, schemaFiles);
+                if (!string.IsNullOrEmpty(result))
+                    throw StepHelper.Error(XmlErrors.ValidationFailed, R.ErrorXmlValidationFailed, result);
+            });
         }
     }
 }

@@ -1,3 +1,4 @@
+using BelveNex.Plugins.Xml.Binders.Xml;
 using BelveNex.Plugins.Xml.Actions;
 using System.Text;
 using BelveNex.Resources.Plugins.Xml;
@@ -36,6 +37,23 @@ namespace BelveNex.Plugins.Xml.Activities.Xml
             // The session or custom document description is added after whichever form was chosen.
             builder.Append(Utilities.GetCustomDescription(p, GetSessionName(p)));
             return builder.ToString();
+        }
+
+        /// <summary>
+        /// A signature that does not match fails the step.
+        /// </summary>
+        public override void Execute(ExecuteArgs args)
+        {
+            VerifyBinder binder = (VerifyBinder)args.Binder;
+            string key = binder.VerifyUsing == SignVerifyMode.KeyContainer ? binder.RKeyContainerName : binder.RPublicKeyFile;
+            StepHelper.WithDocument(binder, args.Context, client =>
+            {
+                bool verified = binder.VerifyUsing == SignVerifyMode.KeyContainer
+                    ? client.Verify(key, binder.KeyContainerLevel)
+                    : client.Verify(key, binder.Password);
+                if (!verified)
+                    throw StepHelper.Error(XmlErrors.VerificationFailed, R.ErrorXmlVerificationFailed, key);
+            });
         }
     }
 }
