@@ -60,17 +60,12 @@ namespace BelveNex.Plugins
             return defaultValue;
         }
 
-        public void Set(string key, string value)
-        {
-            values[key] = value ?? string.Empty;
-        }
-
-        public void Set(string key, string value, bool omitIfEmpty)
+        public void Set(string key, string value, bool omitIfEmpty = false)
         {
             if (omitIfEmpty && string.IsNullOrEmpty(value))
                 values.Remove(key);
             else
-                Set(key, value);
+                values[key] = value ?? string.Empty;
         }
 
         /// <summary>

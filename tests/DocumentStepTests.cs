@@ -27,23 +27,12 @@ namespace BelveNex.Plugins.Xml.Tests
             task.Dispose();
         }
 
-        private void RunOk(string steps)
-        {
-            Assert.True(task.Run(steps) == 0, task.Output);
-        }
-
-        private void RunFails(string steps, int code)
-        {
-            Assert.Equal(1, task.Run(steps));
-            Assert.Contains("failed: " + code + " ", task.Output);
-        }
-
         [Fact]
         public void TransformWritesTheStylesheetsOutput()
         {
             task.Write("plain.xsl", "<xsl:stylesheet version='1.0' xmlns:xsl='http://www.w3.org/1999/XSL/Transform'><xsl:param name='h' />" +
                 "<xsl:template match='/'><list h='{$h}'><xsl:for-each select='//title'><i><xsl:value-of select='.' /></i></xsl:for-each></list></xsl:template></xsl:stylesheet>");
-            RunOk(Open + "<AMXMLTRANSFORM PROVIDER='session_based' SESSION='s' XSLTFILE='plain.xsl' HTMLFILE='plain.out'><XSLTPARAMETER NAME='h' VALUE='Books' /></AMXMLTRANSFORM>");
+            task.RunOk(Open + "<AMXMLTRANSFORM PROVIDER='session_based' SESSION='s' XSLTFILE='plain.xsl' HTMLFILE='plain.out'><XSLTPARAMETER NAME='h' VALUE='Books' /></AMXMLTRANSFORM>");
             Assert.EndsWith("<list h=\"Books\"><i>One</i><i>Two</i></list>", task.Read("plain.out"));
 
             task.Write("other.xml", "<other>Three</other>");
@@ -52,8 +41,8 @@ namespace BelveNex.Plugins.Xml.Tests
                 "<msxsl:script language='C#' implements-prefix='u'>public string Up(string s) { return s.ToUpper(); }</msxsl:script>" +
                 "<xsl:template match='/'><r><xsl:value-of select='u:Up(//book[1]/title)' />&sep;<xsl:value-of select=\"document('other.xml')/other\" /></r></xsl:template></xsl:stylesheet>");
             string full = "<AMXMLTRANSFORM FILE='books.xml' XSLTFILE='full.xsl' HTMLFILE='plain.out' ENABLESCRIPT='yes' ENABLEDOCUMENTFUNCTION='yes' PARSEDTD='yes' {0} />";
-            RunFails(string.Format(full, ""), 28022);
-            RunOk(string.Format(full, "OVERWRITEFILE='yes'"));
+            task.RunFails(string.Format(full, ""), 28022);
+            task.RunOk(string.Format(full, "OVERWRITEFILE='yes'"));
             Assert.EndsWith("<r>ONE; Three</r>", task.Read("plain.out"));
         }
 
@@ -64,15 +53,15 @@ namespace BelveNex.Plugins.Xml.Tests
                 "<xs:element name='book' maxOccurs='unbounded'><xs:complexType><xs:sequence><xs:element name='title' type='xs:string' /></xs:sequence>" +
                 "<xs:attribute name='id' use='required' /></xs:complexType></xs:element></xs:sequence></xs:complexType></xs:element></xs:schema>");
             task.Write("dtd.xml", "<!DOCTYPE catalog [<!ELEMENT catalog (book+)><!ELEMENT book (#PCDATA)>]><catalog><book>One</book></catalog>");
-            RunOk(Open + "<amxmlvalidation PROVIDER='session_based' SESSION='s' />" +
+            task.RunOk(Open + "<amxmlvalidation PROVIDER='session_based' SESSION='s' />" +
                 "<amxmlvalidation PROVIDER='session_based' SESSION='s' VALIDATIONTYPE='schema'><SCHEMA FILENAME='books.xsd' /></amxmlvalidation>" +
                 "<amxmlvalidation FILE='dtd.xml' VALIDATIONTYPE='dtd' />");
 
-            RunFails(Open + "<AMXMLDELETENODE SESSION='s' XPATH='//book[2]' ATTRNAME='id' />" +
+            task.RunFails(Open + "<AMXMLDELETENODE SESSION='s' XPATH='//book[2]' ATTRNAME='id' />" +
                 "<amxmlvalidation PROVIDER='session_based' SESSION='s' VALIDATIONTYPE='schema'><SCHEMA FILENAME='books.xsd' /></amxmlvalidation>", 28023);
             Assert.Contains("id", task.Output);
             task.Write("dtd.xml", "<!DOCTYPE catalog [<!ELEMENT catalog (book+)><!ELEMENT book (#PCDATA)>]><catalog><title /></catalog>");
-            RunFails("<amxmlvalidation FILE='dtd.xml' VALIDATIONTYPE='dtd' />", 28023);
+            task.RunFails("<amxmlvalidation FILE='dtd.xml' VALIDATIONTYPE='dtd' />", 28023);
         }
 
         [Fact]
@@ -83,7 +72,7 @@ namespace BelveNex.Plugins.Xml.Tests
                 task.Write("key.pri", rsa.ToXmlString(true));
                 task.Write("key.pub", rsa.ToXmlString(false));
             }
-            RunOk(Open + "<AMXMLSIGN PROVIDER='session_based' SESSION='s' SIGNUSING='keyfile' KEYPAIRFILE='key.pri' />" +
+            task.RunOk(Open + "<AMXMLSIGN PROVIDER='session_based' SESSION='s' SIGNUSING='keyfile' KEYPAIRFILE='key.pri' />" +
                 "<AMXMLVERIFY PROVIDER='session_based' SESSION='s' VERIFYUSING='keyfile' PUBKEYFILE='key.pub' />");
 
             Process openssl = Process.Start(new ProcessStartInfo("sh", "-c \"openssl req -x509 -newkey rsa:2048 -nodes -days 2 -subj /CN=test -keyout k.pem -out c.pem " +
@@ -96,10 +85,10 @@ namespace BelveNex.Plugins.Xml.Tests
             string certificate = "SIGNUSING='keyfile' KEYPAIRFILE='cert.pfx' VERIFYUSING='keyfile' PUBKEYFILE='cert.pfx' PASSWORD='{0}'";
             string sign = "<AMXMLSIGN FILE='books.xml' " + certificate + " />";
             string verify = "<AMXMLVERIFY FILE='books.xml' " + certificate + " />";
-            RunOk(string.Format(sign + verify, context.Encrypt("secret")));
+            task.RunOk(string.Format(sign + verify, context.Encrypt("secret")));
             Assert.Contains("<Signature", task.Read("books.xml"));
 
-            RunFails(string.Format(verify, context.Encrypt("wrong")), 28026);
+            task.RunFails(string.Format(verify, context.Encrypt("wrong")), 28026);
         }
 
         [Fact]
@@ -108,12 +97,12 @@ namespace BelveNex.Plugins.Xml.Tests
             foreach (string level in new[] { "user", "machine" })
             {
                 string container = "KEYCONTAINERNAME='belvenex-test' KEYCONTAINERLEVEL='" + level + "'";
-                RunOk("<AMXMLSIGN FILE='books.xml' " + container + " /><AMXMLVERIFY FILE='books.xml' " + container + " />");
-                RunFails(Open + "<AMXMLEDITNODE SESSION='s' XPATH='//book[1]/title' NEWVALUE='Changed' />" +
+                task.RunOk("<AMXMLSIGN FILE='books.xml' " + container + " /><AMXMLVERIFY FILE='books.xml' " + container + " />");
+                task.RunFails(Open + "<AMXMLEDITNODE SESSION='s' XPATH='//book[1]/title' NEWVALUE='Changed' />" +
                     "<AMXMLVERIFY PROVIDER='session_based' SESSION='s' " + container + " />", 28029);
                 task.Write("books.xml", Books);
             }
-            RunFails("<AMXMLSIGN FILE='books.xml' KEYCONTAINERNAME='belvenex-test' />" +
+            task.RunFails("<AMXMLSIGN FILE='books.xml' KEYCONTAINERNAME='belvenex-test' />" +
                 "<AMXMLVERIFY FILE='books.xml' KEYCONTAINERNAME='" + Guid.NewGuid() + "' />", 28028);
         }
     }

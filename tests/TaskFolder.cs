@@ -47,6 +47,20 @@ namespace BelveNex.Plugins.Xml.Tests
             return code;
         }
 
+        public void RunOk(string steps)
+        {
+            Assert.True(Run(steps) == 0, Output);
+        }
+
+        /// <summary>
+        /// The task must stop with the error code given.
+        /// </summary>
+        public void RunFails(string steps, int code)
+        {
+            Assert.Equal(1, Run(steps));
+            Assert.Contains("failed: " + code + " ", Output);
+        }
+
         public void Dispose()
         {
             Directory.Delete(Folder, true);
