@@ -233,8 +233,13 @@ namespace BelveNex.Host
             }
         }
 
+        /// <summary>
+        /// An empty text, as a binder stores when encrypting failed, decrypts to empty.
+        /// </summary>
         public string Decrypt(string text)
         {
+            if (text.Length == 0)
+                return text;
             byte[] data = Convert.FromBase64String(text);
             using (Aes aes = CreateAes())
             {

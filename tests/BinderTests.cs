@@ -99,6 +99,8 @@ namespace BelveNex.Plugins.Xml.Tests
             VerifyBinder verify = RoundTrip<VerifyBinder>("<S SESSION='s' VERIFYUSING='keyfile' PUBKEYFILE='k.pfx' PASSWORD='" + encrypted + "' />");
             Assert.Equal("secret", verify.Password);
             Assert.Equal("secret", context.Decrypt(saved.GetString("PASSWORD")));
+
+            Assert.Equal("", RoundTrip<SignBinder>("<S SESSION='s' SIGNUSING='keyfile' KEYPAIRFILE='k.pri' />").Password);
         }
     }
 }
