@@ -55,8 +55,7 @@ namespace BelveNex.Plugins.Xml.Activities.Xml
                 ExistMode = binder.NodeExist,
                 NotExistMode = binder.SpecifiedNodeNotExist
             };
-            XmlClient client = StepHelper.Session(args.Context, binder.SessionName);
-            StepHelper.Run(() => client.CreateNode(construct));
+            StepHelper.WithSession(args.Context, binder.SessionName, client => client.CreateNode(construct));
         }
     }
 }

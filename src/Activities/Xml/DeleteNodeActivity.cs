@@ -35,8 +35,7 @@ namespace BelveNex.Plugins.Xml.Activities.Xml
         {
             DeleteNodeBinder binder = (DeleteNodeBinder)args.Binder;
             XmlClient.CheckXPath(binder.RXPath);
-            XmlClient client = StepHelper.Session(args.Context, binder.SessionName);
-            StepHelper.Run(() => client.DeleteNode(binder.XPath, binder.AttrName));
+            StepHelper.WithSession(args.Context, binder.SessionName, client => client.DeleteNode(binder.XPath, binder.AttrName));
         }
     }
 }

@@ -37,8 +37,7 @@ namespace BelveNex.Plugins.Xml.Activities.Xml
             EditNodeBinder binder = (EditNodeBinder)args.Binder;
             XmlClient.CheckXPath(binder.RXPath);
             string newValue = binder.RNewValue;
-            XmlClient client = StepHelper.Session(args.Context, binder.SessionName);
-            StepHelper.Run(() => client.EditNode(binder.XPath, binder.AttrName, newValue, binder.bApplyToTextNode, binder.editMode));
+            StepHelper.WithSession(args.Context, binder.SessionName, client => client.EditNode(binder.XPath, binder.AttrName, newValue, binder.bApplyToTextNode, binder.editMode));
         }
     }
 }

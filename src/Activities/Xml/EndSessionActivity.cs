@@ -1,4 +1,3 @@
-using BelveNex.Plugins.Xml.Client;
 using BelveNex.Plugins.Xml.Actions;
 using BelveNex.Plugins.Xml.Binders.Xml;
 using System.Text;
@@ -32,8 +31,7 @@ namespace BelveNex.Plugins.Xml.Activities.Xml
         public override void Execute(ExecuteArgs args)
         {
             EndSessionBinder binder = (EndSessionBinder)args.Binder;
-            XmlClient client = StepHelper.Session(args.Context, binder.SessionName);
-            StepHelper.Run(client.EndSession);
+            StepHelper.WithSession(args.Context, binder.SessionName, client => client.EndSession());
             args.Context.RemoveSession(binder.SessionName);
         }
     }

@@ -47,8 +47,7 @@ namespace BelveNex.Plugins.Xml.Activities.Xml
                     XmlClient.CheckXPath(xPath);
             }
             StepHelper.CheckFileExists(binder.ExistingFile);
-            XmlClient client = StepHelper.Session(args.Context, binder.SessionName);
-            StepHelper.Run(() => client.ImportNode(binder.XPath, binder.ExistingFile, binder.XPathFile, StepHelper.ToCollection(binder.NamespaceCollection)));
+            StepHelper.WithSession(args.Context, binder.SessionName, client => client.ImportNode(binder.XPath, binder.ExistingFile, binder.XPathFile, StepHelper.ToCollection(binder.NamespaceCollection)));
         }
     }
 }

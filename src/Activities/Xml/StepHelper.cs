@@ -102,6 +102,12 @@ namespace BelveNex.Plugins.Xml.Activities.Xml
             return (XmlClient)context.GetSession(sessionName);
         }
 
+        public static void WithSession(IContext context, string sessionName, Action<XmlClient> work)
+        {
+            XmlClient session = Session(context, sessionName);
+            Run(() => work(session));
+        }
+
         /// <summary>
         /// Runs the work on the step's named session, or on its own document, which is opened from
         /// the binder's source fields and ended after the step.
@@ -110,8 +116,7 @@ namespace BelveNex.Plugins.Xml.Activities.Xml
         {
             if (binder.Provider != Provider.Custom)
             {
-                XmlClient session = Session(context, binder.SessionName);
-                Run(() => work(session));
+                WithSession(context, binder.SessionName, work);
                 return;
             }
             XmlClient client = Open(Construct(binder.CreateSessionFrom, binder.File, binder.XmlText, binder.bCtrlOverwrite, binder.RootNodeName,
