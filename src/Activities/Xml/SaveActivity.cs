@@ -1,5 +1,4 @@
 using System.Net;
-using BelveNex.Plugins.Xml.Client;
 using BelveNex.Plugins.Xml.Actions;
 using BelveNex.Plugins.Xml.Binders.Xml;
 using System;
@@ -43,17 +42,18 @@ namespace BelveNex.Plugins.Xml.Activities.Xml
         public override void Execute(ExecuteArgs args)
         {
             SaveBinder binder = (SaveBinder)args.Binder;
-            XmlClient client = StepHelper.Session(args.Context, binder.SessionName);
-            if (binder.SaveMode == SaveMode.Variable)
+            StepHelper.WithSession(args.Context, binder.SessionName, client =>
             {
-                string variable = binder.RResultVariable;
-                string xml = client.GetInnerXml();
-                args.Context.SetVariable(variable, binder.bDecodeXml ? WebUtility.HtmlDecode(xml) : xml);
-                return;
-            }
-            if (binder.SaveMode == SaveMode.New)
-                StepHelper.CheckOverwrite(binder.XmlDestination, binder.bOverwrite);
-            StepHelper.Run(() => client.Save(binder.XmlDestination, binder.SaveMode));
+                if (binder.SaveMode == SaveMode.Variable)
+                {
+                    string xml = client.GetInnerXml();
+                    args.Context.SetVariable(binder.RResultVariable, binder.bDecodeXml ? WebUtility.HtmlDecode(xml) : xml);
+                    return;
+                }
+                if (binder.SaveMode == SaveMode.New)
+                    StepHelper.CheckOverwrite(binder.XmlDestination, binder.bOverwrite);
+                client.Save(binder.XmlDestination, binder.SaveMode);
+            });
         }
     }
 }

@@ -97,14 +97,9 @@ namespace BelveNex.Plugins.Xml.Activities.Xml
             };
         }
 
-        public static XmlClient Session(IContext context, string sessionName)
-        {
-            return (XmlClient)context.GetSession(sessionName);
-        }
-
         public static void WithSession(IContext context, string sessionName, Action<XmlClient> work)
         {
-            XmlClient session = Session(context, sessionName);
+            XmlClient session = (XmlClient)context.GetSession(sessionName);
             Run(() => work(session));
         }
 
