@@ -49,9 +49,14 @@ namespace BelveNex.Host
                 runner.List();
                 return 0;
             }
+            if (args.Length == 2 && args[0] == "--encrypt")
+            {
+                runner.Encrypt(args[1]);
+                return 0;
+            }
             if (args.Length != 1)
             {
-                Console.Error.WriteLine("usage: BelveNex.Host.exe (--list | TASKFILE)");
+                Console.Error.WriteLine("usage: BelveNex.Host.exe (--list | --encrypt TEXT | TASKFILE)");
                 return 2;
             }
             return runner.Run(args[0]);
@@ -78,6 +83,19 @@ namespace BelveNex.Host
                 output.WriteLine("Errors:");
                 foreach (BelveNexException exception in exceptions)
                     output.WriteLine("  {0} {1}", exception.Code, exception.Message);
+            }
+        }
+
+        /// <summary>
+        /// Prints the text as each action's steps keep a secret, such as a step's PASSWORD; one
+        /// line an action.
+        /// </summary>
+        public void Encrypt(string text)
+        {
+            foreach (ActionInfo action in actions)
+            {
+                Context.Info.Action = action;
+                output.WriteLine(Context.Encrypt(text));
             }
         }
 
