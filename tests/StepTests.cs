@@ -148,6 +148,9 @@ namespace BelveNex.Plugins.Xml.Tests
             Assert.Equal(new[] { "/catalog[1]/book[1]/price[1]", "/catalog[1]/book[2]/price[1]" }, datasets["paths"].Rows.Select(r => r[1]));
             Assert.Equal("<books><Row><title>One</title><price>2</price></Row><Row><title>Two</title><price>3</price></Row></books>", Variable("xml"));
 
+            task.RunOk("<AMXML ACTIVITY='extract_node' XMLDOCUMENTFROM='text' XMLTEXT='&lt;r xmlns:p=&quot;urn:p&quot;&gt;&lt;i&gt;&lt;p:t&gt;x&lt;/p:t&gt;&lt;/i&gt;&lt;/r&gt;' XPATH='/r/i' RESULTDATSET='prefixed' />");
+            Assert.Equal(new[] { "x" }, task.Runner.Context.Datasets["prefixed"].Rows[0]);
+
             task.RunFails("<AMDATASETTOXML RESULTDATASET='none' RESULTVARIABLE='xml' />", 28030);
         }
 

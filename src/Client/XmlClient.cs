@@ -400,7 +400,7 @@ namespace BelveNex.Plugins.Xml.Client
 					var node = childNodes.Current;
 					if (node.NodeType == XPathNodeType.Whitespace) { continue; }
 
-					var value = iterator.Current.SelectChildren(node.Name, node.NamespaceURI).Count == 1 ? node.InnerXml : node.OuterXml;
+					var value = iterator.Current.SelectChildren(node.LocalName, node.NamespaceURI).Count == 1 ? node.InnerXml : node.OuterXml;
 
 					if (!columns.Contains(node.Name)) columns.Add(node.Name);
 					string nodeName = node.Name;

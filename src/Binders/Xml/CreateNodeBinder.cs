@@ -213,12 +213,14 @@ namespace BelveNex.Plugins.Xml.Binders.Xml
             SpecifiedNodeNotExist = p.GetEnum(PSpecifiedNodeNotExist, NodeNotExistMode.Skip, false);
 
             var attrs = p.GetObjects<Data.Attribute>();
+            AttributeCollection.Clear();
             foreach (var attr in attrs)
             {
                 AttributeCollection.Add(attr);
             }
 
             var ns = p.GetObjects<NameSpace>();
+            NamespaceCollection.Clear();
             foreach (var item in ns)
             {
                 // Stored namespaces carry Prefix and Uri; the editor works on name/value pairs, so

@@ -176,9 +176,9 @@ namespace BelveNex.Plugins.Xml.Binders.Xml
                     DefaultNS = p.GetString(PDefaultNS);
                     DefaultNSPrefix = p.GetString(PDefaultNSPrefix);
 #pragma warning disable CS0618 // Type or member is obsolete
-                    // Items are appended, so loading twice into the same binder duplicates the
-                    // attributes.
+                    // Cleared first so loading twice does not duplicate the attributes.
                     var Attributecollection = p.GetObjects<Data.Attribute>();
+                    AttributeCollection.Clear();
                     foreach (var Att in Attributecollection)
                     {
                         AttributeCollection.Add(Att);
@@ -192,6 +192,7 @@ namespace BelveNex.Plugins.Xml.Binders.Xml
                 // Stored namespaces map Prefix to Name and Uri to Value for editing; Save maps
                 // them back.
                 var ns = p.GetObjects<Data.NameSpace>();
+                NamespaceCollection.Clear();
                 foreach (var n in ns)
                 {
                     var tmp = new Data.NameValueData();

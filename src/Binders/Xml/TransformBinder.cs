@@ -130,9 +130,10 @@ namespace BelveNex.Plugins.Xml.Binders.Xml
                 HtmlFile = p.GetString(PHtmlFile);
                 bOverwrite = p.GetBoolean(POverwrite);
 #pragma warning disable CS0618 // Type or member is obsolete
-                // Parameters are appended, so loading twice into the same binder duplicates them.
+                // Cleared first so loading twice does not duplicate parameters.
                 var xsltcollection = p.GetObjects<Data.XSLTParameter>();
 #pragma warning restore CS0618 // Type or member is obsolete
+                XsltCollection.Clear();
                 foreach (var account in xsltcollection)
                 {
                     XsltCollection.Add(account);

@@ -278,9 +278,10 @@ namespace BelveNex.Plugins.Xml.Binders.Xml
             else
                 SessionName = context.Info.Action.DefaultSessionName;
             
-            // Stored namespace objects become prefix/value rows appended to NamespaceCollection.
-            // The collection is not emptied first.
+            // Stored namespace objects become prefix/value rows in NamespaceCollection, which is
+            // cleared first.
             IEnumerable<NameSpace> ns = p.GetObjects<NameSpace>();           
+            this.NamespaceCollection.Clear();
             foreach(NameSpace i in ns)
             {
                 NameValueData data = new NameValueData();
@@ -381,7 +382,7 @@ namespace BelveNex.Plugins.Xml.Binders.Xml
             set
             {
                 _bOverwrite = value;
-                RaisePropertyChanged("bOverwrite");
+                RaisePropertyChanged("bExportOverwrite");
             }
         }
 
@@ -1081,9 +1082,10 @@ namespace BelveNex.Plugins.Xml.Binders.Xml
                 DefaultNS = p.GetString(PDefaultNS);
                 DefaultNSPrefix = p.GetString(PDefaultNSPrefix);
 
-                // Attribute objects are appended to AttributeCollection as stored. The collection
-                // is not emptied first.
+                // Attribute objects are added to AttributeCollection as stored, after it is
+                // cleared.
                 IEnumerable<Attribute> attrs = p.GetObjects<Attribute>();
+                this.AttributeCollection.Clear();
                 foreach (Attribute a in attrs)
                 {
                     this.AttributeCollection.Add(a);
@@ -1096,6 +1098,7 @@ namespace BelveNex.Plugins.Xml.Binders.Xml
 
             // Namespaces are loaded for every source, not only for a new file.
             IEnumerable<NameSpace> ns = p.GetObjects<NameSpace>();
+            this.NamespaceCollection.Clear();
             foreach (NameSpace i in ns)
             {
                 NameValueData data = new NameValueData();
