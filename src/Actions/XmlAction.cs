@@ -14,7 +14,7 @@ namespace BelveNex.Plugins.Xml.Actions
         ResourceClass = typeof(R),
         HelpId = 1006800,
         TitleResource = "ActionTitleXml",
-        DescriptionResource = "ActionDescriptionXml1",
+        DescriptionResource = "ActionDescriptionXml",
         KeywordsResource = "KeywordsXml",
         Category = ActionCategory.General,
         LicenseId = "DF46A596-3F60-44C7-8DAB-63BAEBA9D788")]

@@ -84,9 +84,9 @@ namespace BelveNex.Plugins.Xml.Client
 				// XML is loaded from a new XML file. Set root node, root node value, name spaces and attributes.
 				Document = new XmlDocument();
 				NameSpaceManager = new XmlNamespaceManager(Document.NameTable);
-				if (!string.IsNullOrEmpty(Construct.DefaultNameSpace) && !string.IsNullOrEmpty(Construct.DefautlNameSpacePrefix))
+				if (!string.IsNullOrEmpty(Construct.DefaultNameSpace) && !string.IsNullOrEmpty(Construct.DefaultNameSpacePrefix))
 				{
-					NameSpaceManager.AddNamespace(Construct.DefautlNameSpacePrefix, Construct.DefaultNameSpace);
+					NameSpaceManager.AddNamespace(Construct.DefaultNameSpacePrefix, Construct.DefaultNameSpace);
 				}
 				if (Construct.NameSpace != null && Construct.NameSpace.Count > 0)
 				{
@@ -107,7 +107,7 @@ namespace BelveNex.Plugins.Xml.Client
 					}
 					else
 					{
-						if (!string.IsNullOrEmpty(Construct.DefaultNameSpace) && !string.IsNullOrEmpty(Construct.DefautlNameSpacePrefix))
+						if (!string.IsNullOrEmpty(Construct.DefaultNameSpace) && !string.IsNullOrEmpty(Construct.DefaultNameSpacePrefix))
 						{
 							textWriter.WriteStartElement(Construct.RootNode, Construct.DefaultNameSpace);
 						}
@@ -119,7 +119,7 @@ namespace BelveNex.Plugins.Xml.Client
 				}
 
 				Document.Load(Construct.FileName);
-				if (!string.IsNullOrEmpty(Construct.DefaultNameSpace) && !string.IsNullOrEmpty(Construct.DefautlNameSpacePrefix))
+				if (!string.IsNullOrEmpty(Construct.DefaultNameSpace) && !string.IsNullOrEmpty(Construct.DefaultNameSpacePrefix))
 				{
 					Document.DocumentElement.SetAttribute("xmlns", Construct.DefaultNameSpace);
 				}
@@ -433,9 +433,9 @@ namespace BelveNex.Plugins.Xml.Client
 		/// <param name="createNode">CreateNodeConstruct</param>
 		public void CreateNode(CreateNodeConstruct createNode)
 		{
-			if (!string.IsNullOrEmpty(createNode.DefautlNameSpacePrefix) && !string.IsNullOrEmpty(createNode.DefaultNameSpace))
+			if (!string.IsNullOrEmpty(createNode.DefaultNameSpacePrefix) && !string.IsNullOrEmpty(createNode.DefaultNameSpace))
 			{
-				NameSpaceManager.AddNamespace(createNode.DefautlNameSpacePrefix, createNode.DefaultNameSpace);
+				NameSpaceManager.AddNamespace(createNode.DefaultNameSpacePrefix, createNode.DefaultNameSpace);
 			}
 			if (createNode.NameSpace != null && createNode.NameSpace.Count > 0)
 			{
@@ -453,7 +453,7 @@ namespace BelveNex.Plugins.Xml.Client
 			}
 			else
 			{
-				if (!string.IsNullOrEmpty(createNode.DefautlNameSpacePrefix) && !string.IsNullOrEmpty(createNode.DefaultNameSpace))
+				if (!string.IsNullOrEmpty(createNode.DefaultNameSpacePrefix) && !string.IsNullOrEmpty(createNode.DefaultNameSpace))
 				{
 					createElement = Document.CreateElement(createNode.NodeName, createNode.DefaultNameSpace);
 				}

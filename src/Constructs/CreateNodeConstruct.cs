@@ -17,7 +17,7 @@ namespace BelveNex.Plugins.Xml.Constructs
         public string NodeName { get; set; }
         public string NodeValue { get; set; }
         public string DefaultNameSpace { get; set; }
-        public string DefautlNameSpacePrefix { get; set; }
+        public string DefaultNameSpacePrefix { get; set; }
         public NodeInsertMode InsertMode { get; set; }
         public NodeExistMode ExistMode { get; set; }
         public NodeNotExistMode NotExistMode { get; set; }

@@ -20,7 +20,7 @@ namespace BelveNex.Plugins.Xml.Constructs
         public string RootNode { get; set; }
         public string RootNodeValue { get; set; }
         public string DefaultNameSpace { get; set; }
-        public string DefautlNameSpacePrefix { get; set; }
+        public string DefaultNameSpacePrefix { get; set; }
     }
 
 }

@@ -49,7 +49,7 @@ namespace BelveNex.Plugins.Xml.Activities.Xml
                 Attributes = StepHelper.ToCollection(binder.AttributeCollection),
                 NameSpace = StepHelper.ToCollection(binder.NamespaceCollection),
                 DefaultNameSpace = binder.DefaultNS,
-                DefautlNameSpacePrefix = binder.DefaultNSPrefix,
+                DefaultNameSpacePrefix = binder.DefaultNSPrefix,
                 InsertMode = binder.InsertAt,
                 SpecifiedNodeName = binder.SpecifiedNode,
                 ExistMode = binder.NodeExist,

@@ -31,7 +31,7 @@ namespace BelveNex.Plugins.Xml.Activities.Xml
         {
             ExtractNodeBinder binder = (ExtractNodeBinder)args.Binder;
             XmlClient.CheckXPath(binder.RXPath);
-            string dataset = binder.RResultDatset;
+            string dataset = binder.RResultDataset;
             StepHelper.WithDocument(binder, args.Context, client => args.Context.SetDataset(dataset, client.ExtractNode(binder.XPath)));
         }
     }

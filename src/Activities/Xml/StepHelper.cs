@@ -91,7 +91,7 @@ namespace BelveNex.Plugins.Xml.Activities.Xml
                 RootNode = rootNode,
                 RootNodeValue = rootNodeValue,
                 DefaultNameSpace = defaultNameSpace,
-                DefautlNameSpacePrefix = defaultNameSpacePrefix,
+                DefaultNameSpacePrefix = defaultNameSpacePrefix,
                 Attributes = ToCollection(attributes),
                 NameSpace = ToCollection(nameSpaces)
             };

@@ -46,7 +46,7 @@ namespace BelveNex.Plugins.Xml.Binders.Xml
 
         }
 
-        public string RResultDatset
+        public string RResultDataset
         {
             get
             {
