@@ -33,7 +33,7 @@ namespace BelveNex.Plugins.Xml.Client
 		private XmlNamespaceManager NameSpaceManager;
 
 		/// <summary>
-		/// Initialize the client properites
+		/// Initialize the client properties
 		/// </summary>
 		/// <param name="xmlConstruct">XmlConstruct</param>
 		public XmlClient(XmlConstruct xmlConstruct)
@@ -41,7 +41,7 @@ namespace BelveNex.Plugins.Xml.Client
 			this.Construct = xmlConstruct;
 		}
 
-		#region IXML promary
+		#region IXML primary
 
 		/// <summary>
         /// Starts an XML session
@@ -195,7 +195,7 @@ namespace BelveNex.Plugins.Xml.Client
 		}
 
 		/// <summary>
-        /// Save XMl file to a path
+        /// Save XML file to a path
 		/// </summary>
 		/// <param name="file">File path</param>
 		/// <param name="saveMode">SaveMode</param>
@@ -268,7 +268,7 @@ namespace BelveNex.Plugins.Xml.Client
 							if (childNode.NodeType == XmlNodeType.Text)
 							{
 								// assumes that there is only one text node, so makes the string
-								// constructor as efficent as possible
+								// constructor as efficient as possible
 								childNode.Value = newValue;
 								isAdded = true;
 							}
@@ -298,10 +298,10 @@ namespace BelveNex.Plugins.Xml.Client
 		#region IXML Delete
 
 		/// <summary>
-		/// Delect a node in an XML
+		/// Delete a node in an XML
 		/// </summary>
 		/// <param name="xPath">xPath</param>
-		/// <param name="attribute">Attribtue</param>
+		/// <param name="attribute">Attribute</param>
 		public void DeleteNode(string xPath, string attribute)
 		{
 			XmlNodeList nodeList = Document.SelectNodes(xPath, NameSpaceManager);
@@ -403,13 +403,11 @@ namespace BelveNex.Plugins.Xml.Client
 					var value = iterator.Current.SelectChildren(node.LocalName, node.NamespaceURI).Count == 1 ? node.InnerXml : node.OuterXml;
 
 					if (!columns.Contains(node.Name)) columns.Add(node.Name);
-					string nodeName = node.Name;
-					string text = value;
 
 					if (!row.ContainsKey(node.Name))
-						row.Add(node.Name, text);
+						row.Add(node.Name, value);
 					else
-						row[node.Name] += Environment.NewLine + text;
+						row[node.Name] += Environment.NewLine + value;
 				}
 
 				rows.Add(row);
@@ -445,11 +443,11 @@ namespace BelveNex.Plugins.Xml.Client
 				}
 			}
 
-			string[] nameSpaces = createNode.NodeName.Split(':');
+			string[] nameParts = createNode.NodeName.Split(':');
 			XmlElement createElement = null;
-			if (nameSpaces.Length == 2)
+			if (nameParts.Length == 2)
 			{
-				createElement = Document.CreateElement(nameSpaces[0], nameSpaces[1], NameSpaceManager.LookupNamespace(nameSpaces[0]));
+				createElement = Document.CreateElement(nameParts[0], nameParts[1], NameSpaceManager.LookupNamespace(nameParts[0]));
 			}
 			else
 			{
@@ -788,12 +786,12 @@ namespace BelveNex.Plugins.Xml.Client
 				args = null;
 			}
 
-			XmlWriterSettings settings2 = new XmlWriterSettings();
-			settings2.ConformanceLevel = ConformanceLevel.Auto;
-			using (XmlWriter tw = XmlWriter.Create(htmlFile, settings2))
+			XmlWriterSettings writerSettings = new XmlWriterSettings();
+			writerSettings.ConformanceLevel = ConformanceLevel.Auto;
+			using (XmlWriter writer = XmlWriter.Create(htmlFile, writerSettings))
 			{
-				xslt.Transform(nav, args, tw);
-				tw.Close();
+				xslt.Transform(nav, args, writer);
+				writer.Close();
 			}
 		}
 
@@ -927,7 +925,7 @@ namespace BelveNex.Plugins.Xml.Client
 				xmlRsaKey.Load(keyFile);
 				using (RSACryptoServiceProvider rsaKey = new RSACryptoServiceProvider())
 				{
-					rsaKey.FromXmlString(xmlRsaKey.InnerXml.ToString());
+					rsaKey.FromXmlString(xmlRsaKey.InnerXml);
 					SignXmlByRSA(rsaKey);
 				}
 			}
@@ -951,7 +949,7 @@ namespace BelveNex.Plugins.Xml.Client
 			if (level == KeyContainerLevel.Machine) cspParams.Flags = CspProviderFlags.UseMachineKeyStore;
 			cspParams.KeyContainerName = keyContainer;
 			// Create a new RSA signing key and save it in the container.
-			cspParams.KeyNumber = 2;
+			cspParams.KeyNumber = (int)KeyNumber.Signature;
 			using (RSACryptoServiceProvider rsaKey = new RSACryptoServiceProvider(cspParams))
 			{
 				SignXmlByRSA(rsaKey);
@@ -973,7 +971,7 @@ namespace BelveNex.Plugins.Xml.Client
 				xmlRsaKey.Load(keyFile);
 				using (RSACryptoServiceProvider rsaKey = new RSACryptoServiceProvider())
 				{
-					rsaKey.FromXmlString(xmlRsaKey.InnerXml.ToString());
+					rsaKey.FromXmlString(xmlRsaKey.InnerXml);
 					isVerify = VerifyXmlByRSA(rsaKey);
 				}
 			}
@@ -996,7 +994,7 @@ namespace BelveNex.Plugins.Xml.Client
 			CspParameters cspParams = new CspParameters(1);
 			if (level == KeyContainerLevel.Machine) cspParams.Flags = CspProviderFlags.UseMachineKeyStore;
 			cspParams.KeyContainerName = keyContainer;
-			cspParams.KeyNumber = 2;
+			cspParams.KeyNumber = (int)KeyNumber.Signature;
 			// Verifying needs the signer's key: a container that does not exist is not created.
 			cspParams.Flags |= CspProviderFlags.UseExistingKey;
 			RSACryptoServiceProvider existingKey;
@@ -1138,16 +1136,16 @@ namespace BelveNex.Plugins.Xml.Client
 			else certificate = new X509Certificate2(certificateFile);
 
 			SignedXml signedXml = new SignedXml(Document);
-			XmlNodeList NodeList = Document.GetElementsByTagName("Signature");
-			if (NodeList.Count <= 0)
+			XmlNodeList nodeList = Document.GetElementsByTagName("Signature");
+			if (nodeList.Count <= 0)
 			{
 				throw new CryptographicException("Verification failed: No Signature was found in the document.");
 			}
-			if (NodeList.Count >= 2)
+			if (nodeList.Count >= 2)
 			{
 				throw new CryptographicException("Verification failed: More that one signature was found for the document.");
 			}
-			signedXml.LoadXml((XmlElement)NodeList[0]);
+			signedXml.LoadXml((XmlElement)nodeList[0]);
 			return signedXml.CheckSignature(certificate, true);
 		}
 
@@ -1162,16 +1160,16 @@ namespace BelveNex.Plugins.Xml.Client
 			if (rsaKey == null)
 				throw new ArgumentException("RSA is missing");
 			SignedXml signedXml = new SignedXml(Document);
-			XmlNodeList NodeList = Document.GetElementsByTagName("Signature");
-			if (NodeList.Count <= 0)
+			XmlNodeList nodeList = Document.GetElementsByTagName("Signature");
+			if (nodeList.Count <= 0)
 			{
 				throw new CryptographicException("Verification failed: No Signature was found in the document.");
 			}
-			if (NodeList.Count >= 2)
+			if (nodeList.Count >= 2)
 			{
 				throw new CryptographicException("Verification failed: More that one signature was found for the document.");
 			}
-			signedXml.LoadXml((XmlElement)NodeList[0]);
+			signedXml.LoadXml((XmlElement)nodeList[0]);
 			return signedXml.CheckSignature(rsaKey);
 		}
 
