@@ -177,11 +177,11 @@ namespace BelveNex.Plugins.Xml.Binders.Xml
                     DefaultNSPrefix = p.GetString(PDefaultNSPrefix);
 #pragma warning disable CS0618 // Type or member is obsolete
                     // Cleared first so loading twice does not duplicate the attributes.
-                    var Attributecollection = p.GetObjects<Data.Attribute>();
+                    var attributes = p.GetObjects<Data.Attribute>();
                     AttributeCollection.Clear();
-                    foreach (var Att in Attributecollection)
+                    foreach (var attribute in attributes)
                     {
-                        AttributeCollection.Add(Att);
+                        AttributeCollection.Add(attribute);
                     }
 #pragma warning restore CS0618 // Type or member is obsolete
                 }
@@ -195,10 +195,10 @@ namespace BelveNex.Plugins.Xml.Binders.Xml
                 NamespaceCollection.Clear();
                 foreach (var n in ns)
                 {
-                    var tmp = new Data.NameValueData();
-                    tmp.Name = n.Prefix;
-                    tmp.Value = n.Uri;
-                    NamespaceCollection.Add(tmp);
+                    var data = new Data.NameValueData();
+                    data.Name = n.Prefix;
+                    data.Value = n.Uri;
+                    NamespaceCollection.Add(data);
                 }
 #pragma warning restore CS0618 // Type or member is obsolete
             }
@@ -218,7 +218,7 @@ namespace BelveNex.Plugins.Xml.Binders.Xml
         public override void Save(AmlParam p, IContext context)
         {
             base.Save(p, context);
-            //overrite the existing setting
+            //overwrite the existing setting
             p.RemoveObjects();
             p.Set(PProvider, Provider);
             if (Provider == Provider.Custom)

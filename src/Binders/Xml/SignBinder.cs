@@ -75,8 +75,7 @@ namespace BelveNex.Plugins.Xml.Binders.Xml
             KeyPairFile = p.GetString(PKeyPairFile);
             if(p.Has(PPassword) && context != null)
             {
-                var current = p.GetString(PPassword);
-                Password = context.Decrypt(current);
+                Password = context.Decrypt(p.GetString(PPassword));
             }
         }
 

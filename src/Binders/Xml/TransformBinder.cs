@@ -131,12 +131,12 @@ namespace BelveNex.Plugins.Xml.Binders.Xml
                 bOverwrite = p.GetBoolean(POverwrite);
 #pragma warning disable CS0618 // Type or member is obsolete
                 // Cleared first so loading twice does not duplicate parameters.
-                var xsltcollection = p.GetObjects<Data.XSLTParameter>();
+                var parameters = p.GetObjects<Data.XSLTParameter>();
 #pragma warning restore CS0618 // Type or member is obsolete
                 XsltCollection.Clear();
-                foreach (var account in xsltcollection)
+                foreach (var parameter in parameters)
                 {
-                    XsltCollection.Add(account);
+                    XsltCollection.Add(parameter);
                 }
             }
 

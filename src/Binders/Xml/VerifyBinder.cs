@@ -93,8 +93,7 @@ namespace BelveNex.Plugins.Xml.Binders.Xml
             PubKeyFile = p.GetString(PPubKeyFile);
             if(p.Has(PPassword) && context != null)
             {
-                var current = p.GetString(PPassword);
-                Password = context.Decrypt(current);
+                Password = context.Decrypt(p.GetString(PPassword));
             }
         }
 

@@ -21,7 +21,7 @@ namespace BelveNex.Plugins.Xml.Binders.Xml
         private const string PAttrName = "ATTRNAME";
         public const string PDataset = "RESULTDATASET";
 
-        #region Feilds
+        #region Fields
         private string _XPath;
         private DatasetType _datasetType;
         private string _AttrName;
@@ -168,7 +168,7 @@ namespace BelveNex.Plugins.Xml.Binders.Xml
         private const string PFileB = "FILEB";
         private const string PXPathFile = "XPATHFILE";
         
-        #region Feilds
+        #region Fields
         private string _XPath;
         private string _ExistingFile;
         private string _XPathFile;
@@ -339,7 +339,7 @@ namespace BelveNex.Plugins.Xml.Binders.Xml
         private const string PExportOverwrite = "EXPORTOVERWRITEFILE";
         private const string PExportRootNodeName = "EXPORTROOTNODENAME";
 
-        #region Feilds
+        #region Fields
 
         private string _XPath;
         private string _XmlDestination;
@@ -467,7 +467,7 @@ namespace BelveNex.Plugins.Xml.Binders.Xml
         private const string PXPath = "XPATH";
         private const string PResultVariable = "RESULTVARIABLE";
 
-        #region Feilds
+        #region Fields
 
         private string _XPath;
         private string _ResultVariable;
@@ -584,7 +584,7 @@ namespace BelveNex.Plugins.Xml.Binders.Xml
         private const string PApplyToTextNode = "APPLYTOTEXTNODE";
         private const string PEditMode = "EDITNODE";
 
-        #region Feilds
+        #region Fields
 
         private string _XPath;
         private string _AttrName;
@@ -727,7 +727,7 @@ namespace BelveNex.Plugins.Xml.Binders.Xml
         private const string PXPath = "XPATH";
         private const string PAttrName = "ATTRNAME";
 
-        #region Feilds
+        #region Fields
         private string _XPath;
         private string _AttrName;
         #endregion
@@ -807,7 +807,7 @@ namespace BelveNex.Plugins.Xml.Binders.Xml
         private const string PDataset = "RESULTDATASET";
         private const string PResultVariable = "RESULTVARIABLE";
 
-        #region Feilds
+        #region Fields
         private string _Dataset;
         private string _ResultVariable;
         #endregion
@@ -898,7 +898,7 @@ namespace BelveNex.Plugins.Xml.Binders.Xml
         private const string PDefaultNSPrefix = "DEFAULTNSPREFIX";
         private const string PXmlText = "XMLTEXT";
 
-        #region Feilds
+        #region Fields
 
         private XmlSource _XmlDocFrom;
         private string _File;
